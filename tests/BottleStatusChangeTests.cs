@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZENLEREX.Client.BM;
@@ -16,7 +19,7 @@ public class BottleStatusChangeTests
 	{
 		int next = 0;
 		Form last = null;
-		Timer timer = new Timer();
+		System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 		timer.Interval = 100;
 		timer.Tick += delegate
 		{
@@ -62,9 +65,15 @@ public class BottleStatusChangeTests
 		foreach (ToolBarButton button in toolBar.Buttons)
 			if (tag.Equals(button.Tag))
 			{
-				Answer(answers);
+				if (answers.Length > 0) Answer(answers);
 				typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(toolBar, new object[] { new ToolBarButtonClickEventArgs(button) });
 			}
+	}
+
+	static void Press(Form list, Keys key, params Action<Form>[] answers)
+	{
+		Answer(answers);
+		typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new KeyEventArgs(key) });
 	}
 
 	[Fact]
@@ -77,6 +86,9 @@ public class BottleStatusChangeTests
 		Assert.Equal("B001", grid[1, "BottleCode"]);
 		Assert.Equal("发瓶单", grid[1, "LastOperationType"]);
 		Assert.Equal("2001", grid[1, "BillMainID"]);
+		Click(list, "QueryButton", qc => { qc.Controls["BottleCode"].Text = "C"; qc.Controls["LastOperationType"].Text = "复磅单"; Ok(qc); });
+		Assert.Equal(2, grid.Rows.Count);
+		Assert.Equal("C001", grid[1, "BottleCode"]);
 		list.Close();
 	}
 
@@ -102,5 +114,96 @@ public class BottleStatusChangeTests
 		Assert.Equal("", dateAfterDefault);
 		Assert.Null(Grid(list).GridDataSource);
 		list.Close();
+	}
+
+	[Fact]
+	public void DeleteAsksFirstAndOnOkDeletesTheLastOperation()
+	{
+		Form list = Open("B001");
+		GridInput grid = Grid(list);
+		string question = null;
+		Click(list, "DelButton", box => { question = MessageText(box); box.DialogResult = DialogResult.Cancel; });
+		Assert.Equal("请确认是否删除当前记录？", question);
+		Click(list, "RefreshButton");
+		Assert.Equal("发瓶单", grid[1, "LastOperationType"]);
+		Click(list, "DelButton", box => box.DialogResult = DialogResult.OK);
+		Assert.Equal("充装单", grid[1, "LastOperationType"]);
+		Assert.Equal("1001", grid[1, "BillMainID"]);
+		list.Close();
+	}
+
+	[Fact]
+	public void SaveWithTheRightSetsTheStatusSeenAfterRefresh()
+	{
+		Form list = Open("B001");
+		string message = null;
+		Click(list, "SaveButton", box => { message = MessageText(box); box.DialogResult = DialogResult.OK; });
+		Assert.Equal("保存完毕！", message);
+		Click(list, "RefreshButton");
+		Assert.Equal("发瓶单", Grid(list)[1, "BottleStatus"]);
+		list.Close();
+	}
+
+	[Fact]
+	public void SaveByF6WithoutTheRightTellsTheUserAndSavesNothing()
+	{
+		Form list = Open("B001");
+		StaticVariable.UserCode = "guest";
+		string message = null;
+		Press(list, Keys.F6, box => { message = MessageText(box); box.DialogResult = DialogResult.OK; });
+		Assert.Equal("用户guest没有权限：BM_BottleStatusChange_Save", message);
+		Click(list, "RefreshButton");
+		Assert.Equal("充装单", Grid(list)[1, "BottleStatus"]);
+		list.Close();
+	}
+
+	[Fact]
+	public void ServerRefusalIsShown()
+	{
+		Form list = Open("B001");
+		Grid(list)[1, "BillMainID"] = "9999";
+		string message = null;
+		Click(list, "DelButton", box => box.DialogResult = DialogResult.OK, box => { message = MessageText(box); box.DialogResult = DialogResult.OK; });
+		Assert.Equal("没有此单据：发瓶单 9999", message);
+		list.Close();
+	}
+
+	[Fact]
+	public void PrintPutsTheListedRowsOnPaper()
+	{
+		string folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+		DateTime start = DateTime.Now.AddSeconds(-1);
+		Form list = Open("B00");
+		Click(list, "PrintButton", dialog => dialog.DialogResult = DialogResult.OK);
+		list.Close();
+		string text = "";
+		for (int i = 0; i < 60 && !text.Contains("B004"); i++)
+		{
+			Thread.Sleep(500);
+			if (Directory.Exists(folder))
+				foreach (string file in Directory.GetFiles(folder, "*.pdf"))
+					if (File.GetLastWriteTime(file) >= start)
+						text = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + file + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }).StandardOutput.ReadToEnd();
+		}
+		Assert.Contains("钢瓶编码", text);
+		Assert.Matches(@"B004\s+回瓶单\s+回瓶单\s+3001\s+2", text);
+	}
+
+	[Fact]
+	public void F1ShowsTheHelpText()
+	{
+		Form list = Open("B001");
+		string message = null;
+		Press(list, Keys.F1, box => { message = MessageText(box); box.DialogResult = DialogResult.OK; });
+		Assert.StartsWith("钢瓶状态变更", message);
+		list.Close();
+	}
+
+	[Fact]
+	public void ExitClosesTheWindow()
+	{
+		Form list = Open("B001");
+		Click(list, "ExitButton");
+		Assert.True(list.IsDisposed);
 	}
 }
