@@ -15,7 +15,7 @@ using ZENLEREX.Win.UserControl;
 public class BottleStatusChangeTests
 {
 	// Answers the modal dialogs in the order they come up, from a WinForms Timer, as a user would.
-	static void Answer(params Action<Form>[] answers)
+	static System.Windows.Forms.Timer Answer(params Action<Form>[] answers)
 	{
 		int next = 0;
 		Form last = null;
@@ -33,6 +33,7 @@ public class BottleStatusChangeTests
 			top.BeginInvoke(answer, top);
 		};
 		timer.Start();
+		return timer;
 	}
 
 	static string MessageText(Form box)
@@ -112,6 +113,7 @@ public class BottleStatusChangeTests
 		Assert.Equal("abc", dateAfterMessage);
 		Assert.Equal("B", codeAfterDefault);
 		Assert.Equal("", dateAfterDefault);
+		Click(list, "RefreshButton");
 		Assert.Null(Grid(list).GridDataSource);
 		list.Close();
 	}
@@ -165,6 +167,12 @@ public class BottleStatusChangeTests
 		string message = null;
 		Click(list, "DelButton", box => box.DialogResult = DialogResult.OK, box => { message = MessageText(box); box.DialogResult = DialogResult.OK; });
 		Assert.Equal("没有此单据：发瓶单 9999", message);
+		int boxes = 0;
+		System.Windows.Forms.Timer timer = Answer(box => { message = MessageText(box); boxes++; box.DialogResult = DialogResult.OK; }, box => { boxes++; box.DialogResult = DialogResult.OK; });
+		Click(list, "SaveButton");
+		timer.Stop();
+		Assert.Equal("没有此钢瓶或单据：B001 发瓶单 9999", message);
+		Assert.Equal(1, boxes);
 		list.Close();
 	}
 
