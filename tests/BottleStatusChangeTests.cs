@@ -168,7 +168,8 @@ public class BottleStatusChangeTests
 		Click(list, "DelButton", box => box.DialogResult = DialogResult.OK, box => { message = MessageText(box); box.DialogResult = DialogResult.OK; });
 		Assert.Equal("没有此单据：发瓶单 9999", message);
 		int boxes = 0;
-		System.Windows.Forms.Timer timer = Answer(box => { message = MessageText(box); boxes++; box.DialogResult = DialogResult.OK; }, box => { boxes++; box.DialogResult = DialogResult.OK; });
+		Action<Form> refused = box => { message = MessageText(box); boxes++; box.DialogResult = DialogResult.OK; };
+		System.Windows.Forms.Timer timer = Answer(refused, refused);
 		Click(list, "SaveButton");
 		timer.Stop();
 		Assert.Equal("没有此钢瓶或单据：B001 发瓶单 9999", message);
